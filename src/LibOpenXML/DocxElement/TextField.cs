@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using cz.belletix.LibOpenXML.DocxAttributes;
 using System.Xml;
 using System.Data.SqlClient;
 using System.Xml.XPath;
 using System.Security.Cryptography;
-using cz.belletix.LibOpenXML.XmlDocumentExtension;
 using cz.belletix.OpenXML.LibXLSX;
 
 namespace cz.belletix.LibOpenXML.DocxElement
