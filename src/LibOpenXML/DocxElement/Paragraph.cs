@@ -353,6 +353,8 @@ namespace cz.belletix.LibOpenXML.DocxElement
                     var NodeRowText = XMLDocumentObject.CreateElement(ContentTextNode, WordMLNamespaces.WordprocessingNameSpace);
 
                     var TxtPara = (TextForParagraph)Texts[i];
+                    // The spaces at the edges of each marked-up segment belong to the text.
+                    NodeRowText.AppendNewAttribute(XMLDocumentObject, "xml:space", "preserve");
                     NodeRowText.InnerText = TxtPara.Content;
 
                     // A run gets its own run properties only when there is a font size or some

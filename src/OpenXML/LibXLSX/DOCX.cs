@@ -819,13 +819,15 @@ namespace cz.belletix.OpenXML.LibXLSX
 
             // zjisti počet řádků
             int nNumOfRows = Header ? data.Rows.Count + 1 : data.Rows.Count;
+            // The loop below fills the first row, then the last; the middle row is the one left
+            // over with two table rows, and the last one too with a single row.
             if (nNumOfRows < 3)
             {
-                xnTable.RemoveChild(xnlRows[2]);
+                xnTable.RemoveChild(xnlRows[1]);
             }
             if (nNumOfRows < 2)
             {
-                xnTable.RemoveChild(xnlRows[1]);
+                xnTable.RemoveChild(xnlRows[2]);
             }
             // With no data and no header, the table is never inserted.
             if (nNumOfRows < 1)
@@ -852,17 +854,17 @@ namespace cz.belletix.OpenXML.LibXLSX
             for (; NrR < nNumOfRows; NrR++, NrC++)
             {
                 XmlNode xnrNew;
-                if (NrR == nNumOfRows - 1)
+                if (NrR == 0)
+                {
+                    xnrNew = xnlRows[0];
+                }
+                else if (NrR == nNumOfRows - 1)
                 {
                     xnrNew = xnlRows[2];
                 }
                 else if (NrR == nNumOfRows - 2)
                 {
                     xnrNew = xnlRows[1];
-                }
-                else if (NrR == 0)
-                {
-                    xnrNew = xnlRows[0];
                 }
                 else
                 {
@@ -1676,7 +1678,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             XmlNode destHlr = CopyNode(RootWordFootnotes, xnHlR);
             destHlr.Attributes["w:id"].Value = newId;
             //Do poznámky pod čarou může být vložen hyperlink
-            XmlNodeList xnl = XmlDocSelectNodes(xnHlR, "//w:hyperlink");
+            XmlNodeList xnl = XmlDocSelectNodes(xnHlR, ".//w:hyperlink");
             XmlAttribute xa = null;
             if (xnl != null && xnl.Count > 0)
             {

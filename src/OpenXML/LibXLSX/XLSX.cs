@@ -38,7 +38,8 @@ namespace cz.belletix.OpenXML.LibXLSX
                     XdWorkSheetRels.InsertBefore(xdec, XdWorkSheetRels.DocumentElement);
                     XdWorkSheetRels.AppendChild(XdWorkSheetRels.CreateElement("Relationships", NS_REL2));
                     // An empty relationships part is written at once, so a later lookup finds the
-                    // file even before WriteData runs.
+                    // file even before WriteData runs; its _rels folder is made when missing.
+                    Directory.CreateDirectory(Path.GetDirectoryName(GetFullFilename(WorkSheetRelsFN)));
                     XdWorkSheetRels.Save(GetFullFilename(WorkSheetRelsFN));
                 }
                 WorksheetsRels.Add(sheetName, XdWorkSheetRels);
@@ -123,6 +124,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             DicSheets.Remove(sheetName);
             string ssfn = GetSpreadSheetFN(sheetName);
             DeleteSingleFile(ssfn);
+            XmlDocDeleteSingleNode(RootContentTypes, string.Format("/ct:Types/ct:Override[@PartName=\"/{0}\"]", ssfn.Replace("xl//", "xl/")));
             try
             {
                 // A sheet may have no relationships file; failure to delete it is ignored.
@@ -178,6 +180,11 @@ namespace cz.belletix.OpenXML.LibXLSX
                 relationship.Attributes.Append(target);
                 XmlNode wbrels = WorkBookRels.DocumentElement;
                 wbrels.AppendChild(relationship);
+                // The new part is registered in the content types, which WriteData saves.
+                XmlNode part = RootContentTypes.CreateElement("Override", NS_CT);
+                AddAttribute(RootContentTypes, part, "PartName", "/xl/" + target.Value);
+                AddAttribute(RootContentTypes, part, "ContentType", "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml");
+                RootContentTypes.DocumentElement.AppendChild(part);
             }
             string idSheet = sheet.Attributes["r:id"].Value;
             // The relationship target is relative to the xl folder; the doubled slash is accepted
@@ -197,9 +204,8 @@ namespace cz.belletix.OpenXML.LibXLSX
             if (!StyleCache.ContainsKey(StyleName))
             {
                 // A style is the first cell in the Styles sheet whose shared string text equals
-                // the style name; a name not in the shared strings throws KeyNotFoundException
-                // here.
-                StyleCache[StyleName] = XmlDocSelectSingleNode(XdStyles, "/main:worksheet/main:sheetData//main:c[@t=\"s\"][main:v=\"" + SdSharedStrings[StyleName] + "\"]");
+                // the style name; a name that is no shared string is no style.
+                StyleCache[StyleName] = !SdSharedStrings.ContainsKey(StyleName) ? null : XmlDocSelectSingleNode(XdStyles, "/main:worksheet/main:sheetData//main:c[@t=\"s\"][main:v=\"" + SdSharedStrings[StyleName] + "\"]");
             }
             return StyleCache[StyleName];
 
@@ -363,7 +369,8 @@ namespace cz.belletix.OpenXML.LibXLSX
                 count = XdSpreadSheet.CreateAttribute("count");
                 count.Value = "0";
                 mergeCells.Attributes.Append(count);
-                XdSpreadSheet.DocumentElement.AppendChild(mergeCells);
+                // mergeCells follows sheetData, before the page settings that end the sheet.
+                XdSpreadSheet.DocumentElement.InsertAfter(mergeCells, XmlDocSelectSingleNode(XdSpreadSheet, "/main:worksheet/main:sheetData"));
             }
             else
             {
@@ -579,14 +586,16 @@ namespace cz.belletix.OpenXML.LibXLSX
             }
             XmlDocWriteToFile(Workbook, GetWorkBookFN());
             XmlDocWriteToFile(WorkBookRels, GetWorkBookRelsFN());
+            XmlDocWriteToFile(RootContentTypes, "[Content_Types].xml");
         }
 
         public static string IntToColumn(int value)
         {
-            // Numbers are 1-based, for example 1 gives "A", 26 gives "Z" and 28 gives "AB".
+            // Numbers are 1-based, for example 1 gives "A", 26 gives "Z", 28 gives "AB" and 702
+            // gives "ZZ".
             value--;
-            int a = value / 26 / 26;
-            int b = (value / 26) % 26;
+            int a = (value / 26 - 1) / 26;
+            int b = (value / 26 - 1) % 26 + 1;
             int c = (value % 26) + 1;
             // Leading letters that are zero become spaces and are then trimmed away.
             return (((char)(a > 0 ? a + 64 : ' ')).ToString() +
