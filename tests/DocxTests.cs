@@ -219,15 +219,15 @@ namespace cz.belletix.OpenXML.Tests
             Assert.Null(doc.TableRowTemplateParentNode("nope"));
 
             doc.AddTableRow("rowA", new[] { "a1", "a2" }, null, false);
-            doc.AddTableRowShade("rowA", new[] { "s1" }, null, false, "FF0000");
             doc.AddTableRow("rowB", "rowA", new[] { "b1", "b2" }, null, false);
+            doc.AddTableRowShade("rowA", new[] { "s1" }, null, false, "FF0000");
             doc.AddTableRowShade("rowB", "rowA", new[] { "c1" }, null, false, "00FF00");
             doc.DeleteTableRowTemplate("rowA");
             doc.DeleteTableRowTemplate("rowB");
             Assert.Throws<Exception>(() => doc.DeleteTableRowTemplate("rowA"));
 
             var xml = Part(doc.GetOpenXMLFile(), "word/document.xml");
-            Assert.Equal("H1,H2 | a1,a2 | s1,a | b1,b2 | c1,b", Rows(xml, "//w:tbl"));
+            Assert.Equal("H1,H2 | a1,a2 | b1,b2 | s1,a | c1,b", Rows(xml, "//w:tbl"));
             Assert.Equal("FF0000 | FF0000 | 00FF00 | 00FF00", Texts(xml, "//w:tr/w:tc/w:tcPr/w:shd/@w:fill"));
         }
 
@@ -239,7 +239,7 @@ namespace cz.belletix.OpenXML.Tests
                 new DOCX.CellBorder { top = DOCX.BorderStyle.HalfPoint },
                 new DOCX.CellBorder { bottom = DOCX.BorderStyle.OneAndHalfPoint, left = DOCX.BorderStyle.OnePoint } };
             doc.AddTableRow("r", null, borders, true);
-            doc.AddTableRow("r", null, borders, false);
+            doc.AddTableRow("r", "r", null, borders, false);
 
             var xml = Part(doc.GetOpenXMLFile(), "word/document.xml");
             // An Undefined side keeps what the template has (the second cell's double top).

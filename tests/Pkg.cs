@@ -23,7 +23,7 @@ namespace cz.belletix.OpenXML.Tests
 
         public static string NewDir()
         {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "oxml" + Guid.NewGuid().ToString("N"))).FullName;
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cz.belletix.OpenXML.Tests", Guid.NewGuid().ToString("N"))).FullName;
         }
 
         /// <summary>Pairs of part name and part text.</summary>
