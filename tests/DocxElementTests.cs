@@ -61,16 +61,18 @@ namespace cz.belletix.OpenXML.Tests
             Assert.Equal("tbl,p,sectPr", Shape(xml, "/w:document/w:body"));
             Assert.Equal("tblPr,tblGrid,tr", Shape(xml, "//w:tbl"));
             Assert.Equal("pct,5000", Texts(xml, "//w:tblW/@w:type") + "," + Texts(xml, "//w:tblW/@w:w"));
-            Assert.Equal("bottom,insideH,insideV,left,right,top", Shape(xml, "//w:tblBorders"));
+            Assert.Equal("top,left,bottom,right,insideH,insideV", Shape(xml, "//w:tblBorders"));
             Assert.Equal("single,8", Texts(xml, "//w:tblBorders/w:top/@w:val") + "," + Texts(xml, "//w:tblBorders/w:top/@w:sz"));
             Assert.Equal("gridCol,gridCol,gridCol", Shape(xml, "//w:tblGrid"));
             // The tallest cell gives the row height, in twentieths.
             Assert.Equal("300", Texts(xml, "//w:trHeight/@w:val"));
-            Assert.Equal("gridSpan,tcW:pct,tcBorders,tcMar,vAlign / tcW:pct", Shape(xml, "//w:tcPr"));
+            Assert.Equal("tcW:pct,gridSpan,tcBorders,tcMar,vAlign / tcW:pct", Shape(xml, "//w:tcPr"));
             Assert.Equal("2", Texts(xml, "//w:gridSpan/@w:val"));
-            // Each cell takes the width of the grid column it starts on.
-            Assert.Equal("1000 | 2500", Texts(xml, "//w:tcW/@w:w"));
-            Assert.Equal("single | none | none | none", Texts(xml, "//w:tcBorders/*/@w:val"));
+            // Each cell takes the widths of the grid columns it spans.
+            Assert.Equal("2500 | 2500", Texts(xml, "//w:tcW/@w:w"));
+            Assert.Equal("top,left,bottom,right", Shape(xml, "//w:tcBorders"));
+            Assert.Equal("none | none | single | none", Texts(xml, "//w:tcBorders/*/@w:val"));
+            Assert.Equal("top:dxa,left:dxa,bottom:dxa,right:dxa", Shape(xml, "//w:tcMar"));
             Assert.Equal("0 | 16 | 0 | 0", Texts(xml, "//w:tcMar/*/@w:w"));
             Assert.Equal("center", Texts(xml, "//w:vAlign/@w:val"));
             Assert.Equal("keepNext / keepNext", Shape(xml, "//w:tc/w:p/w:pPr"));
@@ -119,7 +121,7 @@ namespace cz.belletix.OpenXML.Tests
             Assert.Equal("Body,both", Texts(xml, "//w:p[1]/w:pPr/w:pStyle/@w:val") + "," + Texts(xml, "//w:p[1]/w:pPr/w:jc/@w:val"));
             // The spaces around each marked-up segment stay.
             Assert.Equal("plain bold it un  val", string.Concat(Nodes(xml, "/w:document/w:body/w:p[1]/w:r/w:t").Cast<XmlNode>().Select(t => t.InnerText)));
-            Assert.Equal("szCs,sz / szCs,sz,b / szCs,sz / szCs,sz,i / szCs,sz / szCs,sz,u / szCs,sz / szCs,sz / noProof / szCs,sz", Shape(xml, "/w:document/w:body/w:p[1]/w:r/w:rPr"));
+            Assert.Equal("sz,szCs / b,sz,szCs / sz,szCs / i,sz,szCs / sz,szCs / sz,szCs,u / sz,szCs / sz,szCs / noProof / sz,szCs", Shape(xml, "/w:document/w:body/w:p[1]/w:r/w:rPr"));
             Assert.Equal("22", Texts(xml, "/w:document/w:body/w:p[1]/w:r[1]/w:rPr/w:sz/@w:val"));
             // A text field is a grey text box; a blank text takes the field's name.
             Assert.Equal("#d8d8d8", Texts(xml, "/w:document/w:body/w:p[1]/w:r/w:pict/v:shape/@fillcolor"));

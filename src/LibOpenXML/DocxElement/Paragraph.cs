@@ -364,15 +364,6 @@ namespace cz.belletix.LibOpenXML.DocxElement
                         // This reuses the NodeRowProperty variable. The paragraph properties were
                         // already appended above, so reassigning it does not affect them.
                         NodeRowProperty = XMLDocumentObject.CreateElement(ContentRowPropertyNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
-                        if (NodeRowFontSizeCs != null && NodeRowFontSize != null)
-                        {
-                            // The size nodes are cloned because an XmlNode can have only one
-                            // parent. Appending the originals would move them out of the earlier
-                            // run.
-                            NodeRowProperty.AppendChild(NodeRowFontSizeCs.Clone());
-                            NodeRowProperty.AppendChild(NodeRowFontSize.Clone());
-                        }
-
                         if (TxtPara.Bold)
                         {
                             NodeRowBold = XMLDocumentObject.CreateElement(BoldNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
@@ -383,6 +374,16 @@ namespace cz.belletix.LibOpenXML.DocxElement
                         {
                             NodeRowItalic = XMLDocumentObject.CreateElement(ItalicNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
                             NodeRowProperty.AppendChild(NodeRowItalic);
+                        }
+
+                        // Run properties keep the schema order b, i, sz, szCs, u.
+                        if (NodeRowFontSizeCs != null && NodeRowFontSize != null)
+                        {
+                            // The size nodes are cloned because an XmlNode can have only one
+                            // parent. Appending the originals would move them out of the earlier
+                            // run.
+                            NodeRowProperty.AppendChild(NodeRowFontSize.Clone());
+                            NodeRowProperty.AppendChild(NodeRowFontSizeCs.Clone());
                         }
 
                         if (TxtPara.Underline)

@@ -18,7 +18,7 @@ namespace cz.belletix.LibOpenXML.DocxElement {
     public const string BordersNode = "tblBorders";
     public const string BorderTopNode = "top";
     public const string ColorAttribute = "color";
-    public const string DTX = "dtx";
+    public const string DTX = "dxa";
     public const string GridColumnNode = "gridCol";
     public const string GridNode = "tblGrid";
     public const string None = "none";
@@ -222,14 +222,14 @@ namespace cz.belletix.LibOpenXML.DocxElement {
       SetAttributesForTableBorderNode(ref oBorderLeftNode, XMLDocumentObject);
       SetAttributesForTableBorderNode(ref oBorderRightNode, XMLDocumentObject);
       SetAttributesForTableBorderNode(ref oBorderTopNode, XMLDocumentObject);
-      // The children are appended in this fixed order, and tblW goes before tblBorders inside
-      // tblPr. WordprocessingML reads these as schema sequences.
+      // The children are appended in the order top, left, bottom, right, insideH, insideV, and
+      // tblW goes before tblBorders inside tblPr. WordprocessingML reads these as schema sequences.
+      oBordersNode.AppendChild(oBorderTopNode);
+      oBordersNode.AppendChild(oBorderLeftNode);
       oBordersNode.AppendChild(oBorderBottomNode);
+      oBordersNode.AppendChild(oBorderRightNode);
       oBordersNode.AppendChild(oBorderInsideHorizontalNode);
       oBordersNode.AppendChild(oBorderInsideVerticalNode);
-      oBordersNode.AppendChild(oBorderLeftNode);
-      oBordersNode.AppendChild(oBorderRightNode);
-      oBordersNode.AppendChild(oBorderTopNode);
       oTablePropertyNode.AppendChild(oTableWidthNode);
       oTablePropertyNode.AppendChild(oBordersNode);
       oTableNode.AppendChild(oTablePropertyNode);

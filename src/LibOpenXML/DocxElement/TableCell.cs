@@ -229,27 +229,27 @@ namespace cz.belletix.LibOpenXML.DocxElement {
       oCellWidthNode.Attributes.Append(XMLDocumentObject.CreateAttribute(Table.WidthTypeAttribute, "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
       oCellWidthNode.Attributes.Append(XMLDocumentObject.CreateAttribute(Table.WidthValueAttribute, "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
       oCellWidthNode.Attributes[Table.WidthTypeAttribute].Value = Table.Percent;
-      // The width is the percentage stored for the first grid column the cell starts on. A cell
+      // The width is the sum of the percentages stored for the grid columns the cell spans. A cell
       // missing from its parent row gets -1 passed to GetPercentValue.
       oCellWidthNode.Attributes[Table.WidthValueAttribute].Value = GetPercentValue(ParentRow.GetCellWidthInPercent(this));
-      // tcPr children are appended in schema sequence: gridSpan, tcW, tcBorders, tcMar, vAlign.
+      // tcPr children are appended in schema sequence: tcW, gridSpan, tcBorders, tcMar, vAlign.
       // Reordering them can make the file unreadable to Word.
-      if (oGridSpanNode != null) oCellPropertyNode.AppendChild(oGridSpanNode);
       oCellPropertyNode.AppendChild(oCellWidthNode);
+      if (oGridSpanNode != null) oCellPropertyNode.AppendChild(oGridSpanNode);
       // All five references are set together in the border block above, so this only tests whether
       // that block ran.
       if (oTableCellBorderNodeBottom != null && oTableCellBorderNodeLeft != null && oTableCellBorderNodeRight != null && oTableCellBorderNodes != null && oTableCellBorderNodeTop != null) {
-        oTableCellBorderNodes.AppendChild(oTableCellBorderNodeBottom);
-        oTableCellBorderNodes.AppendChild(oTableCellBorderNodeLeft);
-        oTableCellBorderNodes.AppendChild(oTableCellBorderNodeRight);
         oTableCellBorderNodes.AppendChild(oTableCellBorderNodeTop);
+        oTableCellBorderNodes.AppendChild(oTableCellBorderNodeLeft);
+        oTableCellBorderNodes.AppendChild(oTableCellBorderNodeBottom);
+        oTableCellBorderNodes.AppendChild(oTableCellBorderNodeRight);
         oCellPropertyNode.AppendChild(oTableCellBorderNodes);
       }
       if (oTableCellPaddingNodeBottom != null && oTableCellPaddingNode != null && oTableCellPaddingNodeLeft != null && oTableCellPaddingNodeRight != null && oTableCellPaddingNodeTop != null) {
-        oTableCellPaddingNode.AppendChild(oTableCellPaddingNodeBottom);
-        oTableCellPaddingNode.AppendChild(oTableCellPaddingNodeLeft);
-        oTableCellPaddingNode.AppendChild(oTableCellPaddingNodeRight);
         oTableCellPaddingNode.AppendChild(oTableCellPaddingNodeTop);
+        oTableCellPaddingNode.AppendChild(oTableCellPaddingNodeLeft);
+        oTableCellPaddingNode.AppendChild(oTableCellPaddingNodeBottom);
+        oTableCellPaddingNode.AppendChild(oTableCellPaddingNodeRight);
         oCellPropertyNode.AppendChild(oTableCellPaddingNode);
       }
       if (oVAlignNode != null) oCellPropertyNode.AppendChild(oVAlignNode);
@@ -265,7 +265,7 @@ namespace cz.belletix.LibOpenXML.DocxElement {
     }
 
     /// <summary>
-    /// The value is appended before the type, and type is always dtx. The number comes from
+    /// The value is appended before the type, and type is always dxa. The number comes from
     /// GetWordUnitValue, not the raw padding.
     /// </summary>
     private void SetAttributesForTableCellPaddingNode(ref XmlNode oPaddingNode, XmlDocument oXMLDocument, int intPadding) {

@@ -146,16 +146,20 @@ namespace cz.belletix.LibOpenXML.DocxElement {
     }
 
     /// <summary>
-    /// The column index adds up the spans of the cells before this one. With spans 2 and 1, the
-    /// second cell reads entry 2. The lookup matches by reference and returns -1 if the cell is not
-    /// in this row.
+    /// The column index adds up the spans of the cells before this one, and a cell adds up the
+    /// entries of the columns it spans. With spans 2 and 1, the first cell reads entries 0 and 1
+    /// and the second cell entry 2. The lookup matches by reference and returns -1 if the cell is
+    /// not in this row.
     /// </summary>
     internal int GetCellWidthInPercent(TableCell ActualCell) {
       int intWidthInPercent = -1;
       int intColumn = 0;
       int i = 0;
       while (intWidthInPercent < 0 && i < Cells.Count) {
-        if (Cells[i] == ActualCell) intWidthInPercent = ParentTable.ColumnWidthsInPercent[intColumn];
+        if (Cells[i] == ActualCell) {
+          intWidthInPercent = ParentTable.ColumnWidthsInPercent[intColumn];
+          for (int j = 1; j < Cells[i].ColSpan; j++) intWidthInPercent += ParentTable.ColumnWidthsInPercent[intColumn + j];
+        }
         intColumn += Cells[i].ColSpan;
         i++;
       }

@@ -71,8 +71,8 @@ namespace cz.belletix.LibOpenXML.DocxElement
         /// <returns>Velikost v px</returns>
         protected virtual string GetWordUnitValue(int Pixels)
         {
-            // Multiplies by 8, so 2 px gives "16". Both the border size and the border space go
-            // through this scaling.
+            // Multiplies by 8, so 2 px gives "16". The border size goes through this scaling; the
+            // border space is given in points as it is.
             return (Pixels * 8).ToString();
         }
 
@@ -124,7 +124,7 @@ namespace cz.belletix.LibOpenXML.DocxElement
             oBorderNode.Attributes.Append(oXMLDocument.CreateAttribute("val", cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace));
             oBorderNode.Attributes["color"].Value = Color;
             oBorderNode.Attributes["sz"].Value = GetWordUnitValue(PixelsSize);
-            oBorderNode.Attributes["space"].Value = GetWordUnitValue(PixelsSpace);
+            oBorderNode.Attributes["space"].Value = PixelsSpace.ToString();
             oBorderNode.Attributes["val"].Value = Value;
         }
 
