@@ -31,6 +31,13 @@ namespace cz.belletix.OpenXML.Tests
             return "<w:footnotes" + WNs + ">" + notes + "</w:footnotes>";
         }
 
+        /// <summary>Footnote relationships: a web link "http://{id}.example/" for each id.</summary>
+        static string FootnoteRels(params string[] ids)
+        {
+            return "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">" + string.Concat(ids.Select(id => "<Relationship Id=\"" + id +
+                "\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/hyperlink\" Target=\"http://" + id + ".example/\" TargetMode=\"External\"/>")) + "</Relationships>";
+        }
+
         static string Tbl(params string[] rows)
         {
             return "<w:tbl>" + string.Concat(rows.Select(r => "<w:tr>" + string.Concat(r.Split(',').Select(c =>
@@ -137,7 +144,7 @@ namespace cz.belletix.OpenXML.Tests
             Assert.Equal("Body", Texts(xml, "/w:document/w:body/w:p[1]/w:pPr/w:pStyle/@w:val"));
             // pageBreakBefore is a paragraph property, set once however many texts ask for it.
             Assert.Equal("pStyle,pageBreakBefore", Shape(xml, "/w:document/w:body/w:p[1]/w:pPr"));
-            Assert.Equal("p,br:column,rPr,t / rPr,t,br / tab / rPr,t,p,br:column,br:page", Shape(xml, "/w:document/w:body/w:p[1]/w:r"));
+            Assert.Equal("rPr,p,br:column,t / rPr,t,br / tab / rPr,t,p,br:column,br:page", Shape(xml, "/w:document/w:body/w:p[1]/w:r"));
             // A run style gets "Char" unless it starts with "siros" or ends with "Char" already.
             Assert.Equal("Heading1Char | sirosX | OwnChar", Texts(xml, "/w:document/w:body/w:p[1]/w:r/w:rPr/w:rStyle/@w:val"));
             Assert.Equal("rStyle,b / rStyle,i,u / rStyle", Shape(xml, "/w:document/w:body/w:p[1]/w:r/w:rPr"));
@@ -154,12 +161,12 @@ namespace cz.belletix.OpenXML.Tests
             {
                 Rows = new[] { new DOCX.Row2 { tabAfter = true, Texts = new[] {
                     new DOCX.Text2 { TextContent = "a", StyleName = "Note", underline = true, bookmarkBefore = "bm", pageBreakBefore = true, breakAfter = true, columnBreakAfter = true },
-                    new DOCX.Text2 { TextContent = "b", StyleName = "sirosY", pageBreakBefore = true, columnBreakBefore = true } } } }
+                    new DOCX.Text2 { TextContent = "b", StyleName = "sirosY", pageBreakBefore = true, columnBreakBefore = true, pageBreakAfter = true } } } }
             });
 
             var xml = Part(doc.GetOpenXMLFile(), "word/document.xml");
             Assert.Equal("jc,pageBreakBefore", Shape(xml, "/w:document/w:body/w:p[1]/w:pPr"));
-            Assert.Equal("p,rPr,t,br,br:column / br:column,rPr,t / tab", Shape(xml, "/w:document/w:body/w:p[1]/w:r"));
+            Assert.Equal("rPr,p,t,br,br:column / rPr,br:column,t,br:page / tab", Shape(xml, "/w:document/w:body/w:p[1]/w:r"));
             Assert.Equal("NoteChar | sirosY", Texts(xml, "/w:document/w:body/w:p[1]/w:r/w:rPr/w:rStyle/@w:val"));
             Assert.Equal("rStyle,u / rStyle", Shape(xml, "/w:document/w:body/w:p[1]/w:r/w:rPr"));
             Assert.Equal("inside", Texts(xml, "/w:document/w:body/w:p[1]/w:r[1]/w:p"));
@@ -211,9 +218,11 @@ namespace cz.belletix.OpenXML.Tests
         [Fact]
         public void TableRowTemplatesAddRowsWithTextsAndShadeAndAreListedAndDeleted()
         {
-            var doc = Open(Tbl("H1,H2", "#rowA#,a", "#rowB#,b") + P("end"));
+            var doc = Open(Tbl("H1,H2", "#rowA#,a", "#rowB#,b") + P("#out#"));
             Assert.True(doc.TableRowTemplateExists("rowA"));
             Assert.False(doc.TableRowTemplateExists("nope"));
+            Assert.False(doc.TableRowTemplateExists("out"));
+            Assert.Null(doc.TableRowTemplateParentNode("out"));
             Assert.Equal(new[] { "rowA", "rowB" }, doc.GetTableRowTemplates("rowB"));
             Assert.Equal("w:tbl", doc.TableRowTemplateParentNode("rowB").Name);
             Assert.Null(doc.TableRowTemplateParentNode("nope"));
@@ -269,21 +278,24 @@ namespace cz.belletix.OpenXML.Tests
             const string Rel = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/";
             var src = Open(P("x") + Block("blk",
                 "<w:p><w:r><w:drawing><a:graphic><a:graphicData><a:blip r:embed=\"rIdImg\"/></a:graphicData></a:graphic></w:drawing></w:r>" +
-                "<w:hyperlink r:id=\"rIdLink\"><w:r><w:t>link</w:t></w:r></w:hyperlink><w:r><w:footnoteReference w:id=\"1\"/></w:r>" +
+                "<w:hyperlink r:id=\"rIdLink\"><w:r><w:t>link</w:t></w:r></w:hyperlink><w:hyperlink w:anchor=\"x\"><w:r><w:t>+</w:t></w:r></w:hyperlink>" +
+                "<w:r><w:footnoteReference w:id=\"1\"/></w:r>" +
                 "<w:r><w:object><o:OLEObject r:id=\"rIdOle\"/></w:object></w:r></w:p>"),
                 Image + "<Relationship Id=\"rIdLink\" Type=\"" + Rel + "hyperlink\" Target=\"http://example.org/\" TargetMode=\"External\"/>",
                 "word/media/image1.png", "NEW",
-                "word/footnotes.xml", Footnotes("<w:footnote w:id=\"1\">" + P("note one") + "</w:footnote>" +
-                    "<w:footnote w:id=\"2\"><w:p><w:hyperlink r:id=\"rIdN\"><w:r><w:t>n</w:t></w:r></w:hyperlink></w:p></w:footnote>"));
+                "word/footnotes.xml", Footnotes("<w:footnote w:id=\"1\"><w:p><w:hyperlink r:id=\"a\"><w:r><w:t>note</w:t></w:r></w:hyperlink>" +
+                    "<w:hyperlink r:id=\"b\"><w:r><w:t xml:space=\"preserve\"> one</w:t></w:r></w:hyperlink></w:p></w:footnote>" +
+                    "<w:footnote w:id=\"2\"><w:p><w:hyperlink r:id=\"n\"><w:r><w:t>n</w:t></w:r></w:hyperlink></w:p></w:footnote>"),
+                "word/_rels/footnotes.xml.rels", FootnoteRels("a", "b", "n"));
             var doc = Open(Mark, "", "word/media/image1.png", "OLD",
-                "word/footnotes.xml", Footnotes("<w:footnote w:id=\"1\">" + P("mine") + "</w:footnote>"));
+                "word/footnotes.xml", Footnotes("<w:footnote w:id=\"1\">" + P("mine") + "</w:footnote>"), "word/_rels/footnotes.xml.rels", FootnoteRels());
 
             doc.InsertBeforePlacemark(src, "blk", "m");
 
             byte[] pkg = doc.GetOpenXMLFile();
             var xml = Part(pkg, "word/document.xml");
             var rels = Part(pkg, "word/_rels/document.xml.rels");
-            Assert.Equal("link | #m# tail", Texts(xml));
+            Assert.Equal("link+ | #m# tail", Texts(xml));
             Assert.Equal("rIdImgimage10.png", Texts(xml, "//a:blip/@r:embed"));
             Assert.Equal("media/image10.png", Texts(rels, "//rr:Relationship[@Id='rIdImgimage10.png']/@Target"));
             Assert.Equal("NEW", Raw(pkg, "word/media/image10.png"));
@@ -294,6 +306,8 @@ namespace cz.belletix.OpenXML.Tests
             Assert.Equal("2", Texts(xml, "//w:footnoteReference/@w:id"));
             Assert.Equal("mine | note one", Texts(Part(pkg, "word/footnotes.xml"), "//w:footnote"));
             Assert.Equal("2", Texts(Part(pkg, "word/footnotes.xml"), "//w:footnote[2]/@w:id"));
+            // Every link of the copied footnote, and no other, takes its relationship along.
+            Assert.Equal("http://a.example/ | http://b.example/", Texts(Part(pkg, "word/_rels/footnotes.xml.rels"), "//rr:Relationship/@Target"));
             Assert.Empty(Nodes(xml, "//o:OLEObject | //w:object/*"));
         }
 

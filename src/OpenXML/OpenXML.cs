@@ -42,7 +42,7 @@ namespace cz.belletix.OpenXML
         {
 
             // sessid
-            _Ticks = DateTime.Now.Ticks.ToString();
+            _Ticks = DateTime.Now.Ticks.ToString() + "_" + Guid.NewGuid().ToString("N");
             _TemporaryDir = TemporaryDir;
 
             FileInfo fi = new FileInfo(TemplateDir + "\\" + TemplateName);
@@ -59,7 +59,7 @@ namespace cz.belletix.OpenXML
         {
 
             // sessid
-            _Ticks = DateTime.Now.Ticks.ToString();
+            _Ticks = DateTime.Now.Ticks.ToString() + "_" + Guid.NewGuid().ToString("N");
             _TemporaryDir = TemporaryDir;
 
 

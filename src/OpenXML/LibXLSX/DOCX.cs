@@ -565,7 +565,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                                 t.StyleName : t.StyleName + "Char";
                             xeRsSt.Attributes.Append(xaVal);
                             xeRs.AppendChild(xeRsSt);
-                            xeWr.AppendChild(xeRs);
+                            xeWr.PrependChild(xeRs);
                         }
                         // existuje tučné, italic, underline?
                         if (t.bold || t.italic || t.underline)
@@ -591,7 +591,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                                 xeStUl.Attributes.Append(xaVal);
                                 xeRs.AppendChild(xeStUl);
                             }
-                            xeWr.AppendChild(xeRs);
+                            xeWr.PrependChild(xeRs);
                         }
                         XmlElement xeWt = XdDocument.CreateElement("w:t", DOCX.NS_W); // text
                         if (t.preserveSpace)
@@ -718,7 +718,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                                 t.StyleName : t.StyleName + "Char";
                             xeRsSt.Attributes.Append(xaVal);
                             xeRs.AppendChild(xeRsSt);
-                            xeWr.AppendChild(xeRs);
+                            xeWr.PrependChild(xeRs);
                         }
                         // existuje tučné, italic, underline?
                         if (t.bold || t.italic || t.underline)
@@ -742,7 +742,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                                 xeStUl.Attributes.Append(xaVal);
                                 xeRs.AppendChild(xeStUl);
                             }
-                            xeWr.AppendChild(xeRs);
+                            xeWr.PrependChild(xeRs);
                         }
                         XmlElement xeWt = XdDocument.CreateElement("w:t", DOCX.NS_W); // text
                         if (t.preserveSpace)
@@ -775,6 +775,15 @@ namespace cz.belletix.OpenXML.LibXLSX
                             XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
                             XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
                             xaBrkTy.Value = "column";
+                            xeBr.Attributes.Append(xaBrkTy);
+                            xeWr.AppendChild(xeBr);
+                        }
+                        // pageBreak za
+                        if (t.pageBreakAfter)
+                        {
+                            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
+                            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
+                            xaBrkTy.Value = "page";
                             xeBr.Attributes.Append(xaBrkTy);
                             xeWr.AppendChild(xeBr);
                         }
@@ -1224,7 +1233,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                 return false;
             }
             XmlNode xnT = xn.ParentNode;
-            while (xnT.Name != "w:tr")
+            while (xnT != null && xnT.Name != "w:tr")
             {
                 xnT = xnT.ParentNode;
             }
@@ -1240,7 +1249,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                 return null;
             }
             XmlNode xnT = xn.ParentNode;
-            while (xnT.Name != "w:tr")
+            while (xnT != null && xnT.Name != "w:tr")
             {
                 xnT = xnT.ParentNode;
             }
@@ -1460,7 +1469,8 @@ namespace cz.belletix.OpenXML.LibXLSX
                     aRid.Value = newRid;
                 }
 
-                XmlNodeList xnlWhl = XmlDocSelectNodes(xnX, "//w:hyperlink");
+                // A link to a bookmark (w:anchor) has no relationship to copy.
+                XmlNodeList xnlWhl = XmlDocSelectNodes(xnX, "//w:hyperlink[@r:id]");
                 foreach (XmlNode xnH in xnlWhl)
                 {
                     XmlAttribute aRid = xnH.Attributes["r:id"];
@@ -1678,11 +1688,11 @@ namespace cz.belletix.OpenXML.LibXLSX
             XmlNode destHlr = CopyNode(RootWordFootnotes, xnHlR);
             destHlr.Attributes["w:id"].Value = newId;
             //Do poznámky pod čarou může být vložen hyperlink
-            XmlNodeList xnl = XmlDocSelectNodes(xnHlR, ".//w:hyperlink");
+            XmlNodeList xnl = XmlDocSelectNodes(xnHlR, ".//w:hyperlink[@r:id]");
             XmlAttribute xa = null;
-            if (xnl != null && xnl.Count > 0)
+            for (int h = 0; xnl != null && h < xnl.Count; h++)
             {
-                xa = xnl[0].Attributes["r:id"];
+                xa = xnl[h].Attributes["r:id"];
                 CopyFooternoteHyperlink(docFrom, xa.Value, xa.Value);
             }
             XmlNode xnR = XmlDocSelectSingleNode(RootWordFootnotes, "/w:footnotes");

@@ -323,10 +323,9 @@ namespace cz.belletix.OpenXML.LibXLSX
                             tEl.InnerText = strval;
                             ssiEl.AppendChild(tEl);
                             XmlDocSelectSingleNode(XdShared, "/main:sst").AppendChild(ssiEl);
-                            // The new index equals the count before insertion, which matches the
-                            // position of the appended si element only while every existing entry
-                            // has a distinct text.
-                            SdSharedStrings[strval] = SdSharedStrings.Count.ToString();
+                            // The new index is the position of the appended si element; the map
+                            // can hold fewer entries when template texts repeat.
+                            SdSharedStrings[strval] = (XmlDocSelectNodes(XdShared, "/main:sst/main:si").Count - 1).ToString();
                         }
                         XmlNode valEl = XdSpreadSheet.CreateElement("v", NS_MAIN);
                         valEl.InnerText = SdSharedStrings[strval];
