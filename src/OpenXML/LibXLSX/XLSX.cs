@@ -50,6 +50,8 @@ namespace cz.belletix.OpenXML.LibXLSX
         public const string NS_MAIN = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
         protected XmlDocument XdShared, XdStyles, Workbook, WorkBookRels;
         protected Dictionary<string, string> SdSharedStrings = new Dictionary<string, string>();
+        // The number of si elements; SdSharedStrings holds fewer entries when texts repeat.
+        protected int SharedStringsCount;
         protected Dictionary<string, XmlDocument> DicSheets = new Dictionary<string, XmlDocument>(3);
         protected Dictionary<string, XmlDocument> WorksheetsRels = new Dictionary<string, XmlDocument>(3);
         protected Dictionary<string, XmlNode> StyleCache = new Dictionary<string, XmlNode>();
@@ -60,6 +62,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             // texts the last index wins.
             XdShared = XmlFile(GetSharedStringFN());
             XmlNodeList strs = XmlDocSelectNodes(XdShared, "/main:sst/main:si");
+            SharedStringsCount = strs.Count;
             for (int i = 0; i < strs.Count; i++)
             {
                 // Only the direct t child is read; rich text entries without it use the whole
@@ -323,9 +326,8 @@ namespace cz.belletix.OpenXML.LibXLSX
                             tEl.InnerText = strval;
                             ssiEl.AppendChild(tEl);
                             XmlDocSelectSingleNode(XdShared, "/main:sst").AppendChild(ssiEl);
-                            // The new index is the position of the appended si element; the map
-                            // can hold fewer entries when template texts repeat.
-                            SdSharedStrings[strval] = (XmlDocSelectNodes(XdShared, "/main:sst/main:si").Count - 1).ToString();
+                            // The new index is the position of the appended si element.
+                            SdSharedStrings[strval] = (SharedStringsCount++).ToString();
                         }
                         XmlNode valEl = XdSpreadSheet.CreateElement("v", NS_MAIN);
                         valEl.InnerText = SdSharedStrings[strval];
