@@ -144,7 +144,7 @@ namespace cz.belletix.OpenXML
             foreach (XmlNode nd in ctTypesTo.ChildNodes)
             {
                 // Override entries have no Extension attribute and are skipped.
-                XmlAttribute ext = (XmlAttribute)nd.Attributes["Extension"];
+                XmlAttribute ext = nd.Attributes["Extension"];
                 if (ext != null)
                 {
                     if (ext.Value == extension)
@@ -161,7 +161,7 @@ namespace cz.belletix.OpenXML
             XmlAttribute xAttr;
             foreach (XmlNode nd in ctTypesFrom.ChildNodes)
             {
-                xAttr = (XmlAttribute)nd.Attributes["Extension"];
+                xAttr = nd.Attributes["Extension"];
                 if (xAttr != null)
                 {
                     if (xAttr.Value == extension)
@@ -272,8 +272,7 @@ namespace cz.belletix.OpenXML
             // parts.
             WriteData();
             ZipDirectory(TempDirName, FnOut);
-            byte[] File = System.IO.File.ReadAllBytes(FnOut);
-            return File;
+            return File.ReadAllBytes(FnOut);
         }
 
         private static void ZipDirectory(string sourceDirectory, string zipFileName)

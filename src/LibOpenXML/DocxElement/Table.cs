@@ -181,8 +181,7 @@ namespace cz.belletix.LibOpenXML.DocxElement {
     /// width list matches. Checking stops at the first failing row.
     /// </summary>
     public bool CheckFormatAndContent() {
-      bool bCheckFormatAndContent = true;
-      if (!bCheckFormatAndContent || ColumnCount != ColumnWidthsInPercent.Count) bCheckFormatAndContent = false;
+      bool bCheckFormatAndContent = ColumnCount == ColumnWidthsInPercent.Count;
       int i = 0;
       while (bCheckFormatAndContent && i < Rows.Count) {
         if (!Rows[i].CheckFormatAndContent()) bCheckFormatAndContent = false;

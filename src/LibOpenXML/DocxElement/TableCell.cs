@@ -162,8 +162,7 @@ namespace cz.belletix.LibOpenXML.DocxElement {
     /// visit each cell.
     /// </summary>
     public bool CheckFormatAndContent() {
-      bool bCheckFormatAndContent = true;
-      return bCheckFormatAndContent;
+      return true;
     }
 
     /// <summary>

@@ -1,9 +1,5 @@
 using System;
-using System.Linq;
 using System.Xml;
-using System.Data.SqlClient;
-using System.Xml.XPath;
-using System.Security.Cryptography;
 using cz.belletix.OpenXML.LibXLSX;
 
 namespace cz.belletix.LibOpenXML.DocxElement
@@ -192,8 +188,7 @@ namespace cz.belletix.LibOpenXML.DocxElement
         /// </summary>
         public XmlNode CreateWordTextFieldNode(XmlDocument XMLDocumentObject)
         {
-            var rtrNode = CreatePict(XMLDocumentObject);
-            return rtrNode;
+            return CreatePict(XMLDocumentObject);
         }
         #endregion
 

@@ -266,13 +266,11 @@ namespace cz.belletix.OpenXML.LibXLSX
         /// <param name="NewText">Vkládaný text</param>
         public void TextToFooter(string PlaceMark, string NewText)
         {
-            int i = 0;
-            XmlNode xn = null;
             // Every footer is searched, but only the first matching w:t in each footer is
             // replaced.
-            for (; i < XdFooters.Length; i++)
+            for (int i = 0; i < XdFooters.Length; i++)
             {
-                xn = XmlDocSelectSingleNodeNoCache(
+                XmlNode xn = XmlDocSelectSingleNodeNoCache(
                     XdFooters[i],
                     "//w:t[contains(text(),'#" + PlaceMark + "#' )]");
                 if (xn != null)
@@ -330,7 +328,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             {
                 xnWP = xnWP.ParentNode;
             }
-            return xnWP == null ? false : true;
+            return xnWP != null;
         }
 
         /// <summary>
@@ -1206,9 +1204,9 @@ namespace cz.belletix.OpenXML.LibXLSX
             foreach (XmlNode xn in xnl)
             {
                 XmlNode tr = this.XmlDocSelectSingleNode(xn, "./w:tc/w:p/w:r/w:t");
-                if (tr != null && tr.NodeType == XmlNodeType.Element && !String.IsNullOrEmpty(((XmlElement)tr).InnerText))
+                if (tr != null && tr.NodeType == XmlNodeType.Element && !String.IsNullOrEmpty(tr.InnerText))
                 {
-                    string s = ((XmlElement)tr).InnerText.Trim();
+                    string s = tr.InnerText.Trim();
                     // Only text wrapped in '#' with at least one character between them counts.
                     // "##" is skipped and the name is returned without the hashes.
                     if (s.Length > 2 && s[0] == '#' && s[s.Length - 1] == '#') tmpAl.Add(s.Substring(1, s.Length - 2));
@@ -1447,9 +1445,8 @@ namespace cz.belletix.OpenXML.LibXLSX
                 XmlNode xnX = CopyNode(XdDocument, o as XmlNode);
                 //v:imagedata
                 XmlNodeList xnlVid = XmlDocSelectNodes(xnX, "//v:imagedata");
-                foreach (Object oVid in xnlVid)
+                foreach (XmlNode xnI in xnlVid)
                 {
-                    XmlNode xnI = (XmlNode)oVid;
                     XmlAttribute aRid = xnI.Attributes["r:id"];
                     string newRid = this.CopyImage(docBookmark, aRid.Value);
                     aRid.Value = newRid;
@@ -1461,9 +1458,8 @@ namespace cz.belletix.OpenXML.LibXLSX
                     }
                 }
                 XmlNodeList xnlAblip = XmlDocSelectNodes(xnX, "//a:blip");
-                foreach (Object o2 in xnlAblip)
+                foreach (XmlNode xnI in xnlAblip)
                 {
-                    XmlNode xnI = (XmlNode)o2;
                     XmlAttribute aRid = xnI.Attributes["r:embed"];
                     string newRid = this.CopyImage(docBookmark, aRid.Value);
                     aRid.Value = newRid;
@@ -1554,16 +1550,14 @@ namespace cz.belletix.OpenXML.LibXLSX
                 // example, 2.5 cm gives 900000 and 4 cm gives 1440000. The cast drops any fraction
                 // of an EMU.
                 int cx = (int)(width * 360000.0), cy = (int)(height * 360000.0);
-                foreach (Object o2 in xnlAblip)
+                foreach (XmlNode xnI in xnlAblip)
                 {
-                    XmlNode xnI = (XmlNode)o2;
                     SetAttributeValue(XdDocument, xnI, "cx", cx.ToString(), true);
                     SetAttributeValue(XdDocument, xnI, "cy", cy.ToString(), true);
                 }
                 xnlAblip = XmlDocSelectNodes(xnX, "//a:ext");
-                foreach (Object o2 in xnlAblip)
+                foreach (XmlNode xnI in xnlAblip)
                 {
-                    XmlNode xnI = (XmlNode)o2;
                     SetAttributeValue(XdDocument, xnI, "cx", cx.ToString(), false);
                     SetAttributeValue(XdDocument, xnI, "cy", cy.ToString(), false);
                 }
@@ -1791,15 +1785,13 @@ namespace cz.belletix.OpenXML.LibXLSX
         protected override void WriteData()
         {
             // uložení footer, header, document
-            int i = 0;
-            for (; i < this.XdFooters.Length; i++)
+            for (int i = 0; i < this.XdFooters.Length; i++)
             {
                 // The file name is fetched by index again, so it matches the order used in
                 // LoadHeadersAndFooters.
                 this.XmlDocWriteToFile(XdFooters[i], this.GetFooterFN(i));
             }
-            i = 0;
-            for (; i < this.XdHeaders.Length; i++)
+            for (int i = 0; i < this.XdHeaders.Length; i++)
             {
                 this.XmlDocWriteToFile(XdHeaders[i], GetHeaderFN(i));
             }

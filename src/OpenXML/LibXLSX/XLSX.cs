@@ -484,7 +484,7 @@ namespace cz.belletix.OpenXML.LibXLSX
 
 
         }
-        string AddHyperlinkRelation(string sheetName, string urlTaget)
+        string AddHyperlinkRelation(string sheetName, string urlTarget)
         {
             string relName = string.Empty;
             XmlDocument rel = GetSheetRels(sheetName);
@@ -531,13 +531,12 @@ namespace cz.belletix.OpenXML.LibXLSX
                 }
                 XmlNode relationship = rel.CreateElement("Relationship", NS_REL2);
 
-                AddAttribute(rel, relationship, "Target", urlTaget);
+                AddAttribute(rel, relationship, "Target", urlTarget);
                 AddAttribute(rel, relationship, "Type", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/hyperlink");
                 AddAttribute(rel, relationship, "Id", relName);
                 AddAttribute(rel, relationship, "TargetMode", "External");
 
-                XmlNode wbrels = rel.DocumentElement;
-                wbrels.AppendChild(relationship);
+                rel.DocumentElement.AppendChild(relationship);
             }
 
 
@@ -560,7 +559,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             return ColumnToInt(col1) - ColumnToInt(col2);
         }
 
-        protected override System.Xml.XmlNamespaceManager GetOpenXmlNs(XmlNameTable nt)
+        protected override XmlNamespaceManager GetOpenXmlNs(XmlNameTable nt)
         {
             XmlNamespaceManager result = new XmlNamespaceManager(nt);
             result.AddNamespace("ct", NS_CT);
