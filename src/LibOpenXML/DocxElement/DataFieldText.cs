@@ -178,10 +178,10 @@ namespace cz.belletix.LibOpenXML.DocxElement
             XmlNode NoProof;
 
             XmlNode ParagraphNodeFormTextInput;
-            XmlNode ParagraphNodeIntField1;
-            XmlNode ParagraphNodeIntField2;
-            XmlNode ParagraphNodeIntField3;
-            XmlNode ParagraphNodeIntField4;
+            XmlNode ParagraphNodeFieldEnd;
+            XmlNode ParagraphNodeFieldBegin;
+            XmlNode ParagraphNodeFieldInstruction;
+            XmlNode ParagraphNodeFieldSeparate;
             XmlNode ParagraphNodeProperties;
 
             XmlNode TextInput = XMLDocumentObject.CreateElement(TextInputNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
@@ -200,12 +200,10 @@ namespace cz.belletix.LibOpenXML.DocxElement
             FieldCharacterEnd = XMLDocumentObject.CreateElement(FieldCharacterNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
             FieldCharacterEnd.AppendNewAttribute(XMLDocumentObject, FieldCharacterTypeAttribute, "end", cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
 
-            // The four field runs are named out of output order. IntField2 holds begin, IntField3
-            // holds the instruction, IntField4 holds separate, and IntField1 holds end.
-            ParagraphNodeIntField1 = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
-            ParagraphNodeIntField2 = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
-            ParagraphNodeIntField3 = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
-            ParagraphNodeIntField4 = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
+            ParagraphNodeFieldEnd = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
+            ParagraphNodeFieldBegin = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
+            ParagraphNodeFieldInstruction = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
+            ParagraphNodeFieldSeparate = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
 
             ParagraphNodeFormTextInput = XMLDocumentObject.CreateElement(Paragraph.ContentRowNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
             ParagraphNodeProperties = XMLDocumentObject.CreateElement(Paragraph.ContentRowPropertyNode, cz.belletix.OpenXML.LibXLSX.WordMLNamespaces.WordprocessingNameSpace);
@@ -226,11 +224,11 @@ namespace cz.belletix.LibOpenXML.DocxElement
             // field's name, default value and settings from there.
             FieldCharacterStart.AppendChild(FormFieldData);
 
-            ParagraphNodeIntField2.AppendChild(FieldCharacterStart);
+            ParagraphNodeFieldBegin.AppendChild(FieldCharacterStart);
 
-            ParagraphNodeIntField3.AppendChild(InString);
+            ParagraphNodeFieldInstruction.AppendChild(InString);
 
-            ParagraphNodeIntField4.AppendChild(FieldCharacterSeparate);
+            ParagraphNodeFieldSeparate.AppendChild(FieldCharacterSeparate);
 
             // noProof keeps spelling and grammar checking off the displayed field value.
             ParagraphNodeProperties.AppendChild(NoProof);
@@ -238,17 +236,17 @@ namespace cz.belletix.LibOpenXML.DocxElement
             ParagraphNodeFormTextInput.AppendChild(ParagraphNodeProperties);
             ParagraphNodeFormTextInput.AppendChild(TextNode);
 
-            ParagraphNodeIntField1.AppendChild(FieldCharacterEnd);
+            ParagraphNodeFieldEnd.AppendChild(FieldCharacterEnd);
 
             // The appended order forms the complex field: bookmark start, begin, instruction,
             // separate, displayed result, end, bookmark end. Reordering these breaks the field.
             // The nodes are added to the paragraph passed in, not to a new one.
             ParagraphNode.AppendChild(StartBookmark);
-            ParagraphNode.AppendChild(ParagraphNodeIntField2);
-            ParagraphNode.AppendChild(ParagraphNodeIntField3);
-            ParagraphNode.AppendChild(ParagraphNodeIntField4);
+            ParagraphNode.AppendChild(ParagraphNodeFieldBegin);
+            ParagraphNode.AppendChild(ParagraphNodeFieldInstruction);
+            ParagraphNode.AppendChild(ParagraphNodeFieldSeparate);
             ParagraphNode.AppendChild(ParagraphNodeFormTextInput);
-            ParagraphNode.AppendChild(ParagraphNodeIntField1);
+            ParagraphNode.AppendChild(ParagraphNodeFieldEnd);
             ParagraphNode.AppendChild(EndBookmark);
         }
 

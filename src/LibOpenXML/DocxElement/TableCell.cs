@@ -221,9 +221,8 @@ namespace cz.belletix.LibOpenXML.DocxElement {
       }
       if (VerticalAlignment != VerticalAlignmentType.None) {
         oVAlignNode = XMLDocumentObject.CreateElement(VAlignNode, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        // ColSpanAttribute is used here because it is "val", the same attribute name vAlign needs.
-        oVAlignNode.Attributes.Append(XMLDocumentObject.CreateAttribute(ColSpanAttribute, "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
-        oVAlignNode.Attributes[ColSpanAttribute].Value = GetWordVerticalAlignment(VerticalAlignment);
+        oVAlignNode.Attributes.Append(XMLDocumentObject.CreateAttribute(Table.ValueAttribute, "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
+        oVAlignNode.Attributes[Table.ValueAttribute].Value = GetWordVerticalAlignment(VerticalAlignment);
       }
       oCellWidthNode.Attributes.Append(XMLDocumentObject.CreateAttribute(Table.WidthTypeAttribute, "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
       oCellWidthNode.Attributes.Append(XMLDocumentObject.CreateAttribute(Table.WidthValueAttribute, "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));

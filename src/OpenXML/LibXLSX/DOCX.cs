@@ -1545,18 +1545,18 @@ namespace cz.belletix.OpenXML.LibXLSX
 
                 // Both wp:extent and a:ext get the same size, so the frame and the picture inside
                 // it stay in step.
-                xnlAblip = XmlDocSelectNodes(xnX, "//wp:extent");
+                XmlNodeList xnlExtent = XmlDocSelectNodes(xnX, "//wp:extent");
                 // Width and height are in centimetres and become EMU at 360000 per cm. For
                 // example, 2.5 cm gives 900000 and 4 cm gives 1440000. The cast drops any fraction
                 // of an EMU.
                 int cx = (int)(width * 360000.0), cy = (int)(height * 360000.0);
-                foreach (XmlNode xnI in xnlAblip)
+                foreach (XmlNode xnI in xnlExtent)
                 {
                     SetAttributeValue(XdDocument, xnI, "cx", cx.ToString(), true);
                     SetAttributeValue(XdDocument, xnI, "cy", cy.ToString(), true);
                 }
-                xnlAblip = XmlDocSelectNodes(xnX, "//a:ext");
-                foreach (XmlNode xnI in xnlAblip)
+                XmlNodeList xnlExt = XmlDocSelectNodes(xnX, "//a:ext");
+                foreach (XmlNode xnI in xnlExt)
                 {
                     SetAttributeValue(XdDocument, xnI, "cx", cx.ToString(), false);
                     SetAttributeValue(XdDocument, xnI, "cy", cy.ToString(), false);
@@ -1651,7 +1651,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             return newRid;
         }
 
-        private string CopyFooternoteHyperlink(DOCX docFrom, string oldIdRel, string newIdRel)
+        private string CopyFootnoteHyperlink(DOCX docFrom, string oldIdRel, string newIdRel)
         {
             XmlNode xnHlR = docFrom.GetRelationship(oldIdRel, docFrom.RootFooterWordRels);
             // Pokud nalezne a ve this zatím není, vloží se zde.
@@ -1669,7 +1669,7 @@ namespace cz.belletix.OpenXML.LibXLSX
 
         private string CopyFootnote(DOCX docFrom, string id)
         {
-            XmlNode xnHlR = docFrom.GetFootnote(id);
+            XmlNode xnFootnote = docFrom.GetFootnote(id);
             // Footnote ids start from the source id and go up by one until this document has no
             // footnote with that id. For example, with id 3 taken and 4 free, the result is "4".
             int i = Convert.ToInt32(id);
@@ -1679,18 +1679,17 @@ namespace cz.belletix.OpenXML.LibXLSX
                 newId = i.ToString();
                 i++;
             } while (this.GetFootnote(newId) != null);
-            XmlNode destHlr = CopyNode(RootWordFootnotes, xnHlR);
-            destHlr.Attributes["w:id"].Value = newId;
+            XmlNode destFootnote = CopyNode(RootWordFootnotes, xnFootnote);
+            destFootnote.Attributes["w:id"].Value = newId;
             //Do poznámky pod čarou může být vložen hyperlink
-            XmlNodeList xnl = XmlDocSelectNodes(xnHlR, ".//w:hyperlink[@r:id]");
-            XmlAttribute xa = null;
-            for (int h = 0; xnl != null && h < xnl.Count; h++)
+            XmlNodeList xnl = XmlDocSelectNodes(xnFootnote, ".//w:hyperlink[@r:id]");
+            foreach (XmlNode xnH in xnl)
             {
-                xa = xnl[h].Attributes["r:id"];
-                CopyFooternoteHyperlink(docFrom, xa.Value, xa.Value);
+                XmlAttribute xa = xnH.Attributes["r:id"];
+                CopyFootnoteHyperlink(docFrom, xa.Value, xa.Value);
             }
             XmlNode xnR = XmlDocSelectSingleNode(RootWordFootnotes, "/w:footnotes");
-            xnR.AppendChild(destHlr);
+            xnR.AppendChild(destFootnote);
             XmlDocWriteToFile(RootWordFootnotes, "word\\footnotes.xml");
             return newId;
         }
@@ -1706,13 +1705,13 @@ namespace cz.belletix.OpenXML.LibXLSX
                 newRid = IdRel + "ole" + i.ToString();
                 i++;
             } while (this.GetRelationship(newRid) != null);
-            XmlNode destHlr = CopyNode(RootWordRels, xnOLE);
-            destHlr.Attributes["Id"].Value = newRid;
-            string targ = destHlr.Attributes["Target"].Value;
+            XmlNode destOle = CopyNode(RootWordRels, xnOLE);
+            destOle.Attributes["Id"].Value = newRid;
+            string targ = destOle.Attributes["Target"].Value;
             FileInfo fi = new FileInfo(TempDirName + "\\word\\" + targ);
             this.CopyContentType(docFrom, fi.Extension.Replace(".", ""));
             XmlNode xnR = XmlDocSelectSingleNode(RootWordRels, "/rr:Relationships");
-            xnR.AppendChild(destHlr);
+            xnR.AppendChild(destOle);
             XmlDocWriteToFile(RootWordRels, "word\\_rels\\document.xml.rels");
             return newRid;
         }
