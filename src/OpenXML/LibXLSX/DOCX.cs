@@ -93,7 +93,6 @@ namespace cz.belletix.OpenXML.LibXLSX
 
         #region Namespaces
         public const string NS_A = "http://schemas.openxmlformats.org/drawingml/2006/main";
-        public const string NS_CT = "http://schemas.openxmlformats.org/package/2006/content-types";
         public const string NS_MC = "http://schemas.openxmlformats.org/markup-compatibility/2006";
         public const string NS_O = "urn:schemas-microsoft-com:office:office";
         public const string NS_R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
