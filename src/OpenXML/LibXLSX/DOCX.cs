@@ -1598,7 +1598,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             // The new relationship id is the old id joined to the new file name, for example
             // "rId5" + "image10.png".
             string ridR = IdRel + fi.Name;
-            this.AddWordRel(ridR, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/image", "media/" + fi.Name);
+            this.AddWordRel(ridR, NS_R + "/image", "media/" + fi.Name);
             return ridR;
         }
 
@@ -1763,7 +1763,7 @@ namespace cz.belletix.OpenXML.LibXLSX
             XmlNode xn = XmlDocSelectSingleNode(RootWordRels, "/rr:Relationships");
             // The package relationships namespace is given with no prefix, so the element has the
             // same unprefixed name as the existing ones.
-            XmlElement xeM = RootWordRels.CreateElement("Relationship", "http://schemas.openxmlformats.org/package/2006/relationships");
+            XmlElement xeM = RootWordRels.CreateElement("Relationship", NS_RR);
             XmlAttribute xa = RootWordRels.CreateAttribute("Id");
             xa.Value = id;
             xeM.Attributes.Append(xa);
