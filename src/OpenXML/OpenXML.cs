@@ -173,8 +173,7 @@ namespace cz.belletix.OpenXML
             }
             if (FoundNode == null)
                 return;
-            XmlNode ToAppend = CopyNode(RootContentTypes, FoundNode);
-            ctTypesTo.AppendChild(ToAppend);
+            ctTypesTo.AppendChild(CopyNode(RootContentTypes, FoundNode));
             XmlDocWriteToFile(RootContentTypes, "[Content_Types].xml");
 
         }
