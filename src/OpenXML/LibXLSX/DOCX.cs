@@ -531,11 +531,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                         // column break před
                         if (t.columnBreakBefore)
                         {
-                            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
-                            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
-                            xaBrkTy.Value = "column";
-                            xeBr.Attributes.Append(xaBrkTy);
-                            xeWr.AppendChild(xeBr);
+                            AppendTypedBreak(xeWr, "column");
                         }
                         // pagebreak před
                         if (t.pageBreakBefore)
@@ -619,20 +615,12 @@ namespace cz.belletix.OpenXML.LibXLSX
                         // column break za
                         if (t.columnBreakAfter)
                         {
-                            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
-                            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
-                            xaBrkTy.Value = "column";
-                            xeBr.Attributes.Append(xaBrkTy);
-                            xeWr.AppendChild(xeBr);
+                            AppendTypedBreak(xeWr, "column");
                         }
                         // pageBreak za
                         if (t.pageBreakAfter)
                         {
-                            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
-                            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
-                            xaBrkTy.Value = "page";
-                            xeBr.Attributes.Append(xaBrkTy);
-                            xeWr.AppendChild(xeBr);
+                            AppendTypedBreak(xeWr, "page");
                         }
 
                         xnNew.AppendChild(xeWr);
@@ -688,11 +676,7 @@ namespace cz.belletix.OpenXML.LibXLSX
                         // column break před
                         if (t.columnBreakBefore)
                         {
-                            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
-                            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
-                            xaBrkTy.Value = "column";
-                            xeBr.Attributes.Append(xaBrkTy);
-                            xeWr.AppendChild(xeBr);
+                            AppendTypedBreak(xeWr, "column");
                         }
                         // pagebreak před
                         if (t.pageBreakBefore)
@@ -769,20 +753,12 @@ namespace cz.belletix.OpenXML.LibXLSX
                         // column break za
                         if (t.columnBreakAfter)
                         {
-                            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
-                            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
-                            xaBrkTy.Value = "column";
-                            xeBr.Attributes.Append(xaBrkTy);
-                            xeWr.AppendChild(xeBr);
+                            AppendTypedBreak(xeWr, "column");
                         }
                         // pageBreak za
                         if (t.pageBreakAfter)
                         {
-                            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
-                            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
-                            xaBrkTy.Value = "page";
-                            xeBr.Attributes.Append(xaBrkTy);
-                            xeWr.AppendChild(xeBr);
+                            AppendTypedBreak(xeWr, "page");
                         }
 
                         xnNew.AppendChild(xeWr);
@@ -796,6 +772,17 @@ namespace cz.belletix.OpenXML.LibXLSX
                     }
                 }
             }
+        }
+        /// <summary>
+        /// Appends a w:br of the given type, "column" or "page", to the run.
+        /// </summary>
+        private void AppendTypedBreak(XmlElement xeWr, string type)
+        {
+            XmlElement xeBr = XdDocument.CreateElement("w:br", DOCX.NS_W); // break
+            XmlAttribute xaBrkTy = XdDocument.CreateAttribute("type", DOCX.NS_W);
+            xaBrkTy.Value = type;
+            xeBr.Attributes.Append(xaBrkTy);
+            xeWr.AppendChild(xeBr);
         }
         public void AddText2(string PlaceMark, string text, bool italic, bool bold, bool underlying, bool preserveSpace)
         {
